@@ -93,7 +93,7 @@ public class AnalyticsUtil : MonoBehaviour {
 		Debug.Log(string.Format("TrackFinishGame - winning_score: {0} losing_score: {1}", winningScore, losingScore));
 		
 		Analytics.CustomEvent(
-			AnalyticsUtil.EVENT_RESTART_GAME,
+			AnalyticsUtil.EVENT_FINISH_GAME,
 			new Dictionary<string, object>()
 			{
 				{ DATA_NAME_WINNING_SCORE, winningScore },

@@ -476,7 +476,7 @@ public class BaseTurnController : MonoBehaviour, PromptResponseInterface, Countd
 
         // Gives the fade animation a quarter second to play before the next scene loads.
         yield return new WaitForSeconds(0.25f);
-        FaceOffGame.Instance.LoadNextGame();
+        FaceOffGame.Instance.LoadNextGame(FaceOffGame.STACK_DO_NOT_ADD);
     }
 
     public void OnTimerTick(int secsUntilFinished, string tag)

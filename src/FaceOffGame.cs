@@ -185,7 +185,7 @@ public class FaceOffGame : MonoBehaviour {
         GameObject newCardManager = (GameObject)Instantiate (cardDbPrefab);
         newCardManager.transform.SetParent (gameObject.transform);
         cardsDbManager = newCardManager.GetComponent<SimpleSQL.SimpleSQLManager>();
-        decks = FaceOffCard.LoadCards (type);
+        decks = FaceOffCard.LoadCards (GAME_TYPE_ROUNDS, false);
         LoadUsedCardIdsFromFile ();
 
         StringUtil.Instance.LoadStrings ("enUS");

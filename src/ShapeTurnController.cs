@@ -124,7 +124,7 @@ public class ShapeTurnController : TimedTurnController
 				toolBox.SetActive(false);
 				shapePadController.SetCanDraw(false);
 				
-				SetVisiblePanel(HeaderPanel.TOTAL_PANELS);
+				SetVisiblePanel(PANEL_RESULTS);
 			}
 		}
 	}

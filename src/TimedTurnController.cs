@@ -73,7 +73,7 @@ public class TimedTurnController : BaseTurnController
 				
 				SaveResultScreenshot();
 				UpdateResultsPanel();
-				SetVisiblePanel(HeaderPanel.TOTAL_PANELS);
+				SetVisiblePanel(PANEL_RESULTS);
 			}
 		}
 	}
@@ -104,7 +104,7 @@ public class TimedTurnController : BaseTurnController
 	
 	public void ShowPromptPanel()
 	{
-		SetVisiblePanel(HeaderPanel.PROMPT_PANEL);
+		SetVisiblePanel(PANEL_NONE);
 		promptPanel.SetActive(true);
 		header.SetActive(true);
 		wordPanel.SetActive(false);
@@ -114,7 +114,7 @@ public class TimedTurnController : BaseTurnController
 	
 	public void ShowWordPanel()
 	{
-		SetVisiblePanel(HeaderPanel.PROMPT_PANEL);
+		SetVisiblePanel(PANEL_NONE);
 		promptPanel.SetActive(false);
 		header.SetActive(true);
 		wordPanel.SetActive(true);
@@ -124,7 +124,7 @@ public class TimedTurnController : BaseTurnController
 	
 	public void ShowSelectShapesPanel()
 	{
-		SetVisiblePanel(HeaderPanel.PROMPT_PANEL);
+		SetVisiblePanel(PANEL_NONE);
 		promptPanel.SetActive(false);
 		header.SetActive(true);
 		wordPanel.SetActive(false);

@@ -60,8 +60,8 @@ public class TriviaTurnController : BaseTurnController
             answerFalse.gameObject.SetActive(true);
             
             // Resets the colours left over from the previous answer.
-            answerTrue.SetState(TriviaAnswerController.TriviaAnswerState.DEFAULT);
-            answerFalse.SetState(TriviaAnswerController.TriviaAnswerState.DEFAULT);
+            answerTrue.SetState(TriviaAnswerController.STATE_UNANSWERED);
+            answerFalse.SetState(TriviaAnswerController.STATE_UNANSWERED);
             
             answer1.gameObject.SetActive(false);
             answer2.gameObject.SetActive(false);
@@ -80,10 +80,10 @@ public class TriviaTurnController : BaseTurnController
             answer3.gameObject.SetActive(true);
             answer4.gameObject.SetActive(true);
             
-            answer1.SetState(TriviaAnswerController.TriviaAnswerState.DEFAULT);
-            answer2.SetState(TriviaAnswerController.TriviaAnswerState.DEFAULT);
-            answer3.SetState(TriviaAnswerController.TriviaAnswerState.DEFAULT);
-            answer4.SetState(TriviaAnswerController.TriviaAnswerState.DEFAULT);
+            answer1.SetState(TriviaAnswerController.STATE_UNANSWERED);
+            answer2.SetState(TriviaAnswerController.STATE_UNANSWERED);
+            answer3.SetState(TriviaAnswerController.STATE_UNANSWERED);
+            answer4.SetState(TriviaAnswerController.STATE_UNANSWERED);
 
             // Options are numbered 1 to 4 to match the indexes that SelectMultipleChoiceAnswer
             // receives.
@@ -167,26 +167,26 @@ public class TriviaTurnController : BaseTurnController
 		{
 			if (correctAnswer)
 			{
-				answerTrue.SetState(TriviaAnswerController.TriviaAnswerState.CORRECT);
-				answerFalse.SetState(TriviaAnswerController.TriviaAnswerState.INCORRECT);
+				answerTrue.SetState(TriviaAnswerController.STATE_ANSWERED_CORRECT);
+				answerFalse.SetState(TriviaAnswerController.STATE_ANSWERED_UNSELECTED);
 			}
 			else
 			{
-				answerTrue.SetState(TriviaAnswerController.TriviaAnswerState.INCORRECT);
-				answerFalse.SetState(TriviaAnswerController.TriviaAnswerState.CORRECT);
+				answerTrue.SetState(TriviaAnswerController.STATE_ANSWERED_UNSELECTED);
+				answerFalse.SetState(TriviaAnswerController.STATE_ANSWERED_CORRECT);
 			}
 		}
 		else
 		{
 			if (correctAnswer)
 			{
-				answerTrue.SetState(TriviaAnswerController.TriviaAnswerState.INCORRECT_RIGHT_ANSWER);
-				answerFalse.SetState(TriviaAnswerController.TriviaAnswerState.INCORRECT_WRONG_ANSWER);
+				answerTrue.SetState(TriviaAnswerController.STATE_ANSWERED_CORRECT_NOT_SELECTED);
+				answerFalse.SetState(TriviaAnswerController.STATE_ANSWERED_INCORRECT);
 			}
 			else
 			{
-				answerTrue.SetState(TriviaAnswerController.TriviaAnswerState.INCORRECT_WRONG_ANSWER);
-				answerFalse.SetState(TriviaAnswerController.TriviaAnswerState.INCORRECT_RIGHT_ANSWER);
+				answerTrue.SetState(TriviaAnswerController.STATE_ANSWERED_INCORRECT);
+				answerFalse.SetState(TriviaAnswerController.STATE_ANSWERED_CORRECT_NOT_SELECTED);
 			}
 		}
 	}
@@ -206,19 +206,19 @@ public class TriviaTurnController : BaseTurnController
 
 			if ((answerIndex == correctIndex) && (answerIndex == responseIndex))
 			{
-				answerController.SetState(TriviaAnswerController.TriviaAnswerState.CORRECT);
+				answerController.SetState(TriviaAnswerController.STATE_ANSWERED_CORRECT);
 			}
 			else if (answerIndex == correctIndex)
 			{
-				answerController.SetState(TriviaAnswerController.TriviaAnswerState.INCORRECT_RIGHT_ANSWER);
+				answerController.SetState(TriviaAnswerController.STATE_ANSWERED_CORRECT_NOT_SELECTED);
 			}
 			else if (answerIndex == responseIndex)
 			{
-				answerController.SetState(TriviaAnswerController.TriviaAnswerState.INCORRECT_WRONG_ANSWER);
+				answerController.SetState(TriviaAnswerController.STATE_ANSWERED_INCORRECT);
 			}
 			else
 			{
-				answerController.SetState(TriviaAnswerController.TriviaAnswerState.INCORRECT);
+				answerController.SetState(TriviaAnswerController.STATE_ANSWERED_UNSELECTED);
 			}
 		}
 	}
