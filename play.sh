@@ -3,8 +3,9 @@
 # Usage: ./play.sh [--data FOLDER] [--log]   (commands on standard input; `help` lists them)
 set -eu
 cd "$(dirname "$0")"
-dotnet build -nologo -v q stubs/WebService/WebService.csproj >&2
-dotnet build -nologo -v q src/FaceOff.csproj >&2
+for project in stubs/WebService/WebService.csproj src/FaceOff.csproj; do
+  dotnet build -nologo "$project" > /tmp/faceoff-build.log 2>&1 || { cat /tmp/faceoff-build.log >&2; exit 1; }
+done
 data=savedata
 for ((i = 1; i <= $#; i++)); do [ "${!i}" = "--data" ] && j=$((i + 1)) && data="${!j}"; done
 mkdir -p "$data"

@@ -24,10 +24,6 @@ public class CheckLvlUtil : MonoBehaviour, ILicenseCheckerCallback
 
     public void CheckLicense()
     {
-        if (licenseChecker == null)
-        {
-            licenseChecker = new LicenseChecker(PACKAGE_NAME, publicKey);
-        }
         InitCheck();
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +26,12 @@ public static class Game
         {
             Player.Events.Clear();
             Player.Errors.Clear();
+        }
+        // The store connection is kept in static fields that outlive Player.Reset: a new start of
+        // the program begins without one, so the new InAppPurchaseUtil is the store's listener.
+        foreach (string field in new[] { "m_StoreController", "m_StoreExtensionProvider" })
+        {
+            typeof(InAppPurchaseUtil).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
         if (!registered)
         {

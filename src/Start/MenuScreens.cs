@@ -7,23 +7,6 @@ using UnityEngine.UI;
 /// </summary>
 public static class MenuScreens
 {
-    /// <summary>FaceOffTeam's icons, by symbol index (FaceOffTeam.availableIcons is private).</summary>
-    internal static readonly string[] TeamIcons =
-    {
-        "Sprites/Icons/Team_icons/ROCKET",
-        "Sprites/Icons/Team_icons/ROBOT",
-        "Sprites/Icons/Team_icons/SKULL",
-        "Sprites/Icons/Team_icons/OWL",
-        "Sprites/Icons/Team_icons/Helmet",
-        "Sprites/Icons/Team_icons/BBALL",
-        "Sprites/Icons/Team_icons/girl",
-        "Sprites/Icons/Team_icons/boy",
-        "Sprites/Icons/Team_icons/old_man",
-        "Sprites/Icons/Team_icons/FISH",
-        "Sprites/Icons/Team_icons/CHESS",
-        "Sprites/Icons/Team_icons/ying_yang"
-    };
-
     /// <summary>The width of one symbol or gradient slot (SetupTeamInterface.ClearUnavailableOptions).</summary>
     private const float Slot = 86;
 
@@ -70,7 +53,7 @@ public static class MenuScreens
             Toggle toggle = Ui.Toggle(symbols, "Symbol" + i, string.Empty, x, y, on => controller.OnValueChanged(), symbolGroup, 80, 80);
             controller = toggle.gameObject.AddComponent<TeamSymbolController>();
             Image icon = BackgroundOf(toggle);
-            icon.sprite = Resources.Load<Sprite>(TeamIcons[i]);
+            icon.sprite = new FaceOffTeam { SymbolIndex = i }.GetIcon();
             controller.symbolImage = icon;
             controller.symbolIndex = i;
             controller.teamInterface = setup;

@@ -223,22 +223,27 @@ namespace UnityEngine
                 Button button = go.GetComponent<Button>();
                 Toggle toggle = go.GetComponent<Toggle>();
                 InputField input = go.GetComponent<InputField>();
+                string sprite = string.Empty;
                 if (button != null || toggle != null || input != null)
                 {
-                    foreach (Text t in go.GetComponentsInChildren<Text>())
+                    foreach (Graphic part in go.GetComponentsInChildren<Graphic>())
                     {
-                        labels.Add(t.gameObject);
+                        labels.Add(part.gameObject);
+                        if (sprite.Length == 0 && part is Image partImage && partImage.sprite != null)
+                        {
+                            sprite = " " + partImage.sprite.name;
+                        }
                     }
                 }
                 if (button != null && button.enabled)
                 {
                     screen.Append("  button ").Append(path).Append(" \"").Append(Label(go)).Append('"')
-                        .Append(button.interactable ? string.Empty : " (disabled)").Append(At(go)).Append('\n');
+                        .Append(sprite).Append(button.interactable ? string.Empty : " (disabled)").Append(At(go)).Append('\n');
                 }
                 else if (toggle != null)
                 {
                     screen.Append("  toggle ").Append(path).Append(toggle.isOn ? " [x]" : " [ ]").Append(" \"").Append(Label(go)).Append('"')
-                        .Append(toggle.interactable && toggle.enabled ? string.Empty : " (disabled)").Append(At(go)).Append('\n');
+                        .Append(sprite).Append(toggle.interactable && toggle.enabled ? string.Empty : " (disabled)").Append(At(go)).Append('\n');
                 }
                 else if (input != null)
                 {
@@ -259,7 +264,7 @@ namespace UnityEngine
                     screen.Append("  shape  ").Append(path).Append(image != null && image.sprite != null ? " " + image.sprite.name : string.Empty)
                         .Append(image != null ? " " + ColorName(image.color) : string.Empty).Append(At(go)).Append('\n');
                 }
-                else if (image != null && image.enabled && image.sprite != null && button == null && toggle == null)
+                else if (image != null && image.enabled && image.sprite != null && !labels.Contains(go))
                 {
                     screen.Append("  image  ").Append(path).Append(' ').Append(image.sprite.name).Append(At(go)).Append('\n');
                 }
