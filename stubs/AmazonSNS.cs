@@ -42,12 +42,9 @@ namespace Amazon
 
     public static class UnityInitializer
     {
-        // The object the SDK runs its callbacks from.
-        public static GameObject AttachedTo { get; private set; }
-
+        // Attaches the SDK to the object it runs its callbacks from.
         public static void AttachToGameObject(GameObject gameObject)
         {
-            AttachedTo = gameObject;
             Player.Report("sns", "sdk attached to " + (gameObject == null ? "(none)" : gameObject.name));
         }
     }

@@ -146,18 +146,11 @@ namespace UnityEngine.Purchasing
     {
         private readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
 
-        private ConfigurationBuilder(IPurchasingModule module)
-        {
-            Module = module;
-        }
-
-        public IPurchasingModule Module { get; private set; }
-
         public List<ProductDefinition> products => definitions;
 
         public static ConfigurationBuilder Instance(IPurchasingModule module)
         {
-            return new ConfigurationBuilder(module);
+            return new ConfigurationBuilder();
         }
 
         // The store-specific id is the one given for this platform's store, else the game's id.
@@ -270,9 +263,6 @@ namespace UnityEngine.Purchasing
                 return GooglePlay.Name;
             }
         }
-
-        // Prices keyed by store-specific product id; a product missing here is not for sale.
-        public static IDictionary<string, string> Prices => prices;
 
         // For tests only: lets purchases of this product (game id or store-specific id) be paid.
         public static void Approve(string productId)

@@ -36,7 +36,6 @@ namespace Vectrosity
 
         // How many times Draw ran, and a copy of the points as they were at the last Draw.
         public int DrawCount { get; private set; }
-        public List<Vector2> DrawnPoints { get; private set; }
 
         public VectorLine(string name, List<Vector2> points, Material material, float width, LineType lineType, Joins joins)
         {
@@ -46,14 +45,12 @@ namespace Vectrosity
             this.lineWidth = width;
             this.lineType = lineType;
             this.joins = joins;
-            DrawnPoints = new List<Vector2>();
             Lines.Add(this);
         }
 
         public void Draw()
         {
             DrawCount++;
-            DrawnPoints = new List<Vector2>(points2);
         }
 
         public static void Destroy(ref VectorLine line)

@@ -205,10 +205,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random generator = new System.Random();
-
-        /// <summary>Tests may seed the generator to make a draw repeatable.</summary>
-        public static void InitState(int seed) { generator = new System.Random(seed); }
+        private static readonly System.Random generator = new System.Random();
 
         public static float value { get { return (float)generator.NextDouble(); } }
 

@@ -479,8 +479,6 @@ namespace UnityEngine
         public Vector2 offsetMin;
         public Vector2 offsetMax;
 
-        public Rect rect { get { return new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y); } }
-
         /// <summary>Bottom left, top left, top right and bottom right, in world space.</summary>
         public void GetWorldCorners(Vector3[] corners)
         {

@@ -64,7 +64,6 @@ namespace UnityEngine
         }
 
         public static string ActiveScene { get { return activeScene; } }
-        public static bool QuitRequested { get { return quitRequested; } }
 
         internal static void Register(GameObject go)
         {
