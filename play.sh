@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Starts the game's web service stand-in on this machine, then the game in the console player.
-# Usage: ./play.sh [--data FOLDER] [--log]   (commands on standard input; `help` lists them)
+# Usage: ./play.sh [--data FOLDER] [--log] [--platform NAME]   (commands on standard input; `help` lists them)
 set -eu
 cd "$(dirname "$0")"
 for project in stubs/WebService/WebService.csproj src/FaceOff.csproj; do

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The game's start: registers its screens and prefabs with the engine's player and opens Home.
-/// Usage: FaceOff [--data FOLDER] [--log]. Commands are read from standard input (see `help`).
+/// Usage: FaceOff [--data FOLDER] [--log] [--platform NAME]. Commands are read from standard input (see `help`).
 /// </summary>
 public static class GameStart
 {
@@ -22,6 +22,10 @@ public static class GameStart
             else if (args[i] == "--log")
             {
                 log = true;
+            }
+            else if (args[i] == "--platform" && i + 1 < args.Length)
+            {
+                Application.platform = Enum.Parse<RuntimePlatform>(args[++i], true);
             }
         }
         Debug.LogOut = log ? Console.Error : new StreamWriter(Path.Combine(Application.persistentDataPath, "player.log"), false);
