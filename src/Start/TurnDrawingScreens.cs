@@ -67,7 +67,7 @@ public static class TurnDrawingScreens
             float x = -320 + (i % 5) * 160;
             float y = 150 - (i / 5) * 135;
             Toggle toggle = Ui.Toggle(turn.selectShapesPanel, ShapeName(i), ShapeLabel(i), x, y, on => turn.SelectShape(index), null, 120, 120);
-            toggle.transform.Find("Background").GetComponent<Image>().sprite = Resources.Load<Sprite>(ShapePaths[i]);
+            MenuScreens.BackgroundOf(toggle).sprite = Resources.Load<Sprite>(ShapePaths[i]);
             toggles[i] = toggle;
         }
         turn.shape0 = toggles[0];
