@@ -720,13 +720,13 @@ public class BaseTurnController : MonoBehaviour, PromptResponseInterface, Countd
     }
 
     /// <summary>
-    /// Called when settings or the round summary closes. The timer resumes only if the task began
-    /// and time remains. Whichever reference is set is cleared so back and menu handling in Update
-    /// goes back to normal.
+    /// Called when settings or the round summary closes. The timer resumes only if the task began,
+    /// time remains and the pause screen is not showing. Whichever reference is set is cleared so
+    /// back and menu handling in Update goes back to normal.
     /// </summary>
     public void PromptResponse(bool response)
     {
-        if (isStarted && remainingTime > 0)
+        if (isStarted && remainingTime > 0 && !instructionsPanel.activeSelf)
         {
             countdownTimer.StartTimer();
             EnableTask();

@@ -260,6 +260,15 @@ public class JobTests
         Game.Do("click Pause");
         Assert.Equal("Paused", Shown("Instructions/Header"));
         Assert.Contains("button Charades/Instructions/Done \"Resume\"", Game.Screen());
+        // Settings opened over the pause screen (the Android menu key) leave the turn paused.
+        Application.platform = RuntimePlatform.Android;
+        Game.Do("key Menu");
+        Game.Do("click Settings(Clone)/Done");
+        Application.platform = RuntimePlatform.LinuxPlayer;
+        string paused = turn.timer.text;
+        Player.Wait(1.3f);
+        Assert.Equal(paused, turn.timer.text);
+        Assert.Equal("Paused", Shown("Instructions/Header"));
         Game.Do("click Instructions/Done");
         Assert.True(turn.taskPanel.activeInHierarchy);
 
