@@ -431,7 +431,9 @@ public class FaceOffGame : MonoBehaviour {
                 cardThisRound = GetCardType ();
             } while (typesSoFar.Contains (cardThisRound));
             typesSoFar.Add (cardThisRound);
-            rounds[i] = new Round (i + 1, cardThisRound);
+            Round round = new Round (i + 1, cardThisRound);
+            round.state = rounds[i].state;
+            rounds[i] = round;
             if (typesSoFar.Count >= numberOfAvailableTypes) {
                 typesSoFar.Clear ();
             }
@@ -585,6 +587,16 @@ public class FaceOffGame : MonoBehaviour {
         } else {
             Debug.LogError ("LoadNextGame: Unable to draw valid card for type: " + cardType);
             RedoFutureRounds ();
+            // The current round moves to the first other allowed type that still draws a card.
+            foreach (string otherType in settings.AllowedCardTypes) {
+                if (otherType != cardType && DrawCard (otherType) != null) {
+                    Round round = CurrentRound;
+                    round.cardType = otherType;
+                    rounds[currentRoundIndex] = round;
+                    LoadNextGame (stackOptions);
+                    break;
+                }
+            }
             return;
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using SimpleJSON;
 using UnityEngine;
@@ -234,6 +235,20 @@ public class JobTests
         Assert.Equal(3, game.Rounds.Count);
         Assert.Equal(FaceOffGame.GAME_STATE_RUNNING, game.State);
         Game.NoErrors();
+
+        // A first round whose deck draws no card moves to another allowed type, and that game opens.
+        Bought("act-it", "guess-it");
+        ToCreateGame();
+        game = FaceOffGame.Instance;
+        Dictionary<string, FaceOffDeck> decks = (Dictionary<string, FaceOffDeck>)typeof(FaceOffGame).GetField("decks", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        decks["act-it"] = new FaceOffDeck("no-such-type");
+        FaceOffGame.Round round = game.Rounds[0];
+        round.cardType = "act-it";
+        game.Rounds[0] = round;
+        Game.Do("click Start");
+        Game.Until(() => Player.ActiveScene == "ClueGiver");
+        Assert.Equal("guess-it", game.CurrentRound.cardType);
+        Assert.Equal(FaceOffGame.ROUND_STATE_TEAM_1, game.CurrentRound.state);
     }
 
     // ---- 5. Turn flow

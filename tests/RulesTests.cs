@@ -94,6 +94,7 @@ public class RulesTests
         game.settings.AllowedCardTypes = new List<string> { "order-it" };
         game.RedoFutureRounds();
         Assert.All(game.Rounds, r => Assert.Equal("order-it", r.cardType));
+        Assert.Equal(FaceOffGame.ROUND_STATE_TEAM_1, game.CurrentRound.state);
     }
 
     [Fact]
