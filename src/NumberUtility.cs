@@ -14,7 +14,7 @@ public static class NumberUtility
         while (n > 1)
         {
             n--;
-            int k = (int)(Random.value * (n));
+            int k = Random.Range(0, n + 1);
             T value = list[k];
             list[k] = list[n];
             list[n] = value;

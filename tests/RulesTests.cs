@@ -120,6 +120,16 @@ public class RulesTests
         Assert.Equal(1, ids.Count(id => game.IsCardIdUsed(id)));
 
         Assert.Null(new FaceOffDeck("no-such-type").DrawCard());
+
+        // A shuffle can give every order, those that leave an item in place included.
+        HashSet<string> orders = new HashSet<string>();
+        for (int i = 0; i < 1000; i++)
+        {
+            List<int> indices = new List<int> { 0, 1, 2, 3 };
+            NumberUtility.Shuffle(indices);
+            orders.Add(string.Join(",", indices));
+        }
+        Assert.Equal(24, orders.Count);
     }
 
     [Fact]
