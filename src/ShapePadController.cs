@@ -99,7 +99,7 @@ public class ShapePadController : MonoBehaviour
 	void Update () 
 	{
 		// With two or more touches only the first two are read; the shape under either finger
-		// becomes the pinch target if none is selected yet.
+		// becomes the pinch target if none is selected yet, and the pinch is measured from there.
 		if (canDraw && Input.touchCount > 1)
 		{
 			if (selectedShape == null)
@@ -108,6 +108,10 @@ public class ShapePadController : MonoBehaviour
 				if (selectedShape == null)
 				{
 					selectedShape = GetObjectAtTouch(Input.touches[1]);
+				}
+				if (selectedShape != null)
+				{
+					SecondTouchStart(Input.touches[0], Input.touches[1]);
 				}
 			}
 			SetHighlightedShape(selectedShape);

@@ -607,6 +607,16 @@ public class JobTests
         Touch(tool.x, tool.y - 250, "ended");
         Assert.Single(Regex.Matches(Game.Screen(), "shape  Tangram/Task/ShapePad/Trapezoid\\(Clone\\) trapezoid white"));
 
+        // Two fingers land beside the piece and one slides onto it: the pinch is measured from
+        // there, so the piece keeps its size.
+        Transform piece = turn.shapePadController.transform.Find("Trapezoid(Clone)");
+        Vector3 size = piece.localScale;
+        Vector3 at = piece.position;
+        Game.Do(string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0} began {2:0} {1:0} began", at.x + 150, at.y, at.x + 300));
+        Game.Do(string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0} moved {2:0} {1:0} moved", at.x, at.y, at.x + 300));
+        Game.Do(string.Format(CultureInfo.InvariantCulture, "touch {0:0} {1:0} ended {2:0} {1:0} ended", at.x, at.y, at.x + 300));
+        Assert.Equal(size, piece.localScale);
+
         Game.Do("click GotIt");
         Match summary = Regex.Match(Shown("Results/Summary"), "^THEY GOT THE WORD IN (\\d+) SECONDS!$");
         Assert.True(summary.Success);
