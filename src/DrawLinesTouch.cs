@@ -113,5 +113,6 @@ public class DrawLinesTouch : MonoBehaviour
 			VectorLine.Destroy (ref line);
 		}
 		lines.Clear ();
+		canDraw = false;
 	}
 }

@@ -330,13 +330,14 @@ public class FaceOffCard
             // Without the binder, a tampered save file could make the formatter instantiate any
             // serializable type.
             binaryFormatter.Binder = new DeckFileBinder();
-            FileStream fileStream = File.Open(UnityEngine.Application.persistentDataPath + "/decks" + gameType + ".sav", FileMode.Open);
-            // A corrupt file or a type the binder rejects throws here; that exception reaches
-            // LoadCards' caller instead of falling back to the database.
-            Dictionary<string, FaceOffDeck> result = (Dictionary<string, FaceOffDeck>)binaryFormatter.Deserialize(fileStream);
-            fileStream.Close();
+            using (FileStream fileStream = File.Open(UnityEngine.Application.persistentDataPath + "/decks" + gameType + ".sav", FileMode.Open))
+            {
+                // A corrupt file or a type the binder rejects throws here; that exception reaches
+                // LoadCards' caller instead of falling back to the database.
+                Dictionary<string, FaceOffDeck> result = (Dictionary<string, FaceOffDeck>)binaryFormatter.Deserialize(fileStream);
 
-            return result;
+                return result;
+            }
         }
 
         return null;

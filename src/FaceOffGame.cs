@@ -168,7 +168,7 @@ public class FaceOffGame : MonoBehaviour {
 		DontDestroyOnLoad (gameObject);
 		if (instance == null) {
 			instance = this;
-		} else {
+		} else if (instance != this) {
 			Destroy (gameObject);
 		}
 	}
@@ -231,7 +231,7 @@ public class FaceOffGame : MonoBehaviour {
 
     public void SetLastPlayed () {
         settings.LastPlayedTicks = DateTime.Now.Ticks;
-        hasPlayedSession = false;
+        hasPlayedSession = true;
     }
 
     public void ClearLastPlayed () {
@@ -669,9 +669,9 @@ public class FaceOffGame : MonoBehaviour {
     public void LoadUsedCardIdsFromFile () {
         if (File.Exists (Application.persistentDataPath + "/used_card_ids.sav")) {
             BinaryFormatter bf = new BinaryFormatter ();
-            FileStream file = File.Open (Application.persistentDataPath + "/used_card_ids.sav", FileMode.Open);
-            usedCardIds = (Dictionary<int, bool>)bf.Deserialize (file);
-            file.Close ();
+            using (FileStream file = File.Open (Application.persistentDataPath + "/used_card_ids.sav", FileMode.Open)) {
+                usedCardIds = (Dictionary<int, bool>)bf.Deserialize (file);
+            }
         } else {
             usedCardIds = new Dictionary<int, bool>();
         }
@@ -680,9 +680,10 @@ public class FaceOffGame : MonoBehaviour {
     public static bool LoadFromFile () {
         if (File.Exists (Application.persistentDataPath + "/savedGame.sav")) {
             BinaryFormatter bf = new BinaryFormatter ();
-            FileStream file = File.Open (Application.persistentDataPath + "/savedGame.sav", FileMode.Open);
-            GameData gameData = (GameData)bf.Deserialize (file);
-            file.Close ();
+            GameData gameData;
+            using (FileStream file = File.Open (Application.persistentDataPath + "/savedGame.sav", FileMode.Open)) {
+                gameData = (GameData)bf.Deserialize (file);
+            }
 
             Instance.LoadFromGameData (gameData);
             return true;

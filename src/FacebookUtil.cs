@@ -221,6 +221,7 @@ public class FacebookUtil : MonoBehaviour {
             tex.Apply();
     
             screenshot = tex.EncodeToPNG();
+            Destroy(tex);
         }
 
         var wwwForm = new WWWForm();

@@ -202,10 +202,9 @@ public class PurchaseInterface : MonoBehaviour {
     {
         AnalyticsUtil.TrackContactUs();
         string emailAddress = FaceOffEnvironment.SupportEmailAddress;
-        string subject = StringUtil.Instance.GetString("support_email_subject");
-        string body = StringUtil.Instance.GetString("support_email_body");
+        string subject = WWW.EscapeURL(StringUtil.Instance.GetString("support_email_subject")).Replace("+","%20");
+        string body = WWW.EscapeURL(StringUtil.Instance.GetString("support_email_body")).Replace("+","%20");
 
-        // Subject and body go into the mailto link as they are, without URL encoding.
         Application.OpenURL(String.Format("mailto:{0}?subject={1}&body={2}", emailAddress, subject, body));
     }
 

@@ -111,8 +111,8 @@ public class RatePromptInterface : MonoBehaviour {
     {
 		AnalyticsUtil.TrackContactUs();
         string emailAddress = FaceOffEnvironment.SupportEmailAddress;
-        string subject = StringUtil.Instance.GetString("support_email_subject");
-        string body = StringUtil.Instance.GetString("support_email_body");
+        string subject = WWW.EscapeURL(StringUtil.Instance.GetString("support_email_subject")).Replace("+","%20");
+        string body = WWW.EscapeURL(StringUtil.Instance.GetString("support_email_body")).Replace("+","%20");
         
         Application.OpenURL(String.Format("mailto:{0}?subject={1}&body={2}", emailAddress, subject, body));
         // Opening support mail also defers the rating and closes the dialog.

@@ -37,7 +37,7 @@ public class SoundUtil : MonoBehaviour {
         // (this enforces our singleton pattern so there can only be one instance of SoundUtil)
         if (instance == null)
             instance = this;
-        else
+        else if (instance != this)
             Destroy(gameObject);
     }
 

@@ -42,7 +42,7 @@ public class StringUtil : MonoBehaviour {
 		{
 			instance = this;
 		}
-		else
+		else if(instance != this)
 		{
 			Destroy(gameObject);
 		}
