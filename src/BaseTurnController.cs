@@ -447,9 +447,9 @@ public class BaseTurnController : MonoBehaviour, PromptResponseInterface, Countd
     {
         FaceOffGame.Instance.ResolveTask();
 
-        // State 5 is the value this code treats as game over: the save file is removed and the
-        // summary shown instead of loading the next game.
-        if (FaceOffGame.Instance.State != 5)
+        // At game over the save file is removed and the summary shown instead of loading the next
+        // game.
+        if (FaceOffGame.Instance.State != FaceOffGame.GAME_STATE_FINISHED)
         {
             StartCoroutine(FadeAndLoad());
         }

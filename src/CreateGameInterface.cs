@@ -132,7 +132,7 @@ public class CreateGameInterface : MonoBehaviour, PromptResponseInterface, Count
 		yield return new WaitForSeconds (0.25f);
 
 		// Go to the first level
-		FaceOffGame.Instance.LoadNextGame(0);
+		FaceOffGame.Instance.LoadNextGame(FaceOffGame.STACK_ADD_CURRENT_SCENE);
 	}
 
 	public void OnBackPressed()
@@ -144,8 +144,8 @@ public class CreateGameInterface : MonoBehaviour, PromptResponseInterface, Count
 		}
 		else
 		{
-			// The state is set before BackScene runs, so the screen that comes back reads state 2.
-			FaceOffGame.Instance.State = 2;
+			// The state is set before BackScene runs, so the screen that comes back reads it.
+			FaceOffGame.Instance.State = FaceOffGame.GAME_STATE_SETUP_TEAM_2;
 			FaceOffGame.Instance.BackScene ();
 		}
 	}

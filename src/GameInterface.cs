@@ -139,11 +139,11 @@ public class GameInterface : MonoBehaviour, PromptResponseInterface, CountdownTi
 			countdownTimer.EndTimer();
 		}
 
-		// State 1 is set before the team names are generated and the TeamSettings scene loads.
-		FaceOffGame.Instance.State = 1;
+		// The state is set before the team names are generated and the TeamSettings scene loads.
+		FaceOffGame.Instance.State = FaceOffGame.GAME_STATE_SETUP_TEAM_1;
 		JSONNode teamNames = TeamNamesUtil.GetTeamNames ();
 		FaceOffGame.Instance.CreateTeams (new List<string> {teamNames["name1"], teamNames["name2"]});
-		FaceOffGame.Instance.LoadScene ("TeamSettings", 0);
+		FaceOffGame.Instance.LoadScene ("TeamSettings", FaceOffGame.STACK_ADD_CURRENT_SCENE);
 	}
 
 	public void LoadGame()
@@ -151,7 +151,7 @@ public class GameInterface : MonoBehaviour, PromptResponseInterface, CountdownTi
 		AnalyticsUtil.TrackContinueGame ();
 		if(FaceOffGame.LoadFromFile())
 		{
-			FaceOffGame.Instance.LoadNextGame(2);
+			FaceOffGame.Instance.LoadNextGame(FaceOffGame.STACK_CLEAR);
 		}
 		else
 		{

@@ -21,8 +21,8 @@ public class RoundInfoInterface : MonoBehaviour {
         }
 
         roundNumber.text = round.roundNumber.ToString();
-		// State 0 hides the card type as "? ? ?".
-		type.text = round.state == 0 ? "? ? ?" : StringUtil.Instance.GetString("card_" + round.cardType + "_title");
+		// A round not yet started hides the card type as "? ? ?".
+		type.text = round.state == FaceOffGame.ROUND_STATE_NOT_STARTED ? "? ? ?" : StringUtil.Instance.GetString("card_" + round.cardType + "_title");
         // A score of -1 means not yet scored and shows as "--".
         team1Score.text = round.team1Score == -1 ? "--" : round.team1Score.ToString();
         team2Score.text = round.team2Score == -1 ? "--" : round.team2Score.ToString();

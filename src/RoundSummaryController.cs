@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Summary of the rounds played so far, or the final result when the game state is 5.
+/// Summary of the rounds played so far, or the final result once the game is finished.
 /// </summary>
 public class RoundSummaryController : MonoBehaviour, PromptResponseInterface
 {
@@ -42,9 +42,9 @@ public class RoundSummaryController : MonoBehaviour, PromptResponseInterface
 		roundHeaderTeam1Name.text = team1.Name;
 		roundHeaderTeam2Name.text = team2.Name;
 
-		// State 5 means the game is over; back is hidden and replay stays visible, while otherwise
+		// Once the game is over, back is hidden and replay stays visible, while otherwise
 		// continue is shown and replay is hidden.
-		if (FaceOffGame.Instance.State == 5)
+		if (FaceOffGame.Instance.State == FaceOffGame.GAME_STATE_FINISHED)
 		{
 			roundInfo.text = "Game Over";
 
@@ -126,7 +126,7 @@ public class RoundSummaryController : MonoBehaviour, PromptResponseInterface
 	{
 		// Once the game is over, back does nothing, so the final summary cannot be dismissed that
 		// way.
-		if (FaceOffGame.Instance.State == 5)
+		if (FaceOffGame.Instance.State == FaceOffGame.GAME_STATE_FINISHED)
 		{
 			Debug.Log ("Not going back since game is over");
 		}

@@ -62,9 +62,9 @@ public class SetupTeamInterface : MonoBehaviour, PromptResponseInterface, Countd
   {
     CrashlyticsUtil.SetScene();
 
-    // State 1 means the first team is choosing; any other State is treated as the second team,
-    // with "1" and "2" shown as its number.
-    if (FaceOffGame.Instance.State == 1)
+    // In the first team's setup state the first team is choosing; any other state is treated as
+    // the second team's.
+    if (FaceOffGame.Instance.State == FaceOffGame.GAME_STATE_SETUP_TEAM_1)
     {
       currentTeam = FaceOffGame.Instance.Teams[0];
       otherTeam = FaceOffGame.Instance.Teams[1];
@@ -510,16 +510,16 @@ public class SetupTeamInterface : MonoBehaviour, PromptResponseInterface, Countd
       currentTeam.Name = teamNamePrompt.text;
     }
 
-    // After the first team, State goes to 2 and this scene reloads for the second team; after the
-    // second team, game creation follows.
-    if (FaceOffGame.Instance.State == 1)
+    // After the first team, this scene reloads for the second team's setup; after the second
+    // team, game creation follows.
+    if (FaceOffGame.Instance.State == FaceOffGame.GAME_STATE_SETUP_TEAM_1)
     {
-      FaceOffGame.Instance.State = 2;
-      FaceOffGame.Instance.LoadScene("TeamSettings", 0);
+      FaceOffGame.Instance.State = FaceOffGame.GAME_STATE_SETUP_TEAM_2;
+      FaceOffGame.Instance.LoadScene("TeamSettings", FaceOffGame.STACK_ADD_CURRENT_SCENE);
     }
     else
     {
-      FaceOffGame.Instance.LoadScene("CreateGame", 0);
+      FaceOffGame.Instance.LoadScene("CreateGame", FaceOffGame.STACK_ADD_CURRENT_SCENE);
     }
   }
 
@@ -535,15 +535,16 @@ public class SetupTeamInterface : MonoBehaviour, PromptResponseInterface, Countd
     // choices.
     currentTeam.HasSelected = true;
     
-    // Steps State back one stage: 2 returns to 1 (first team editing again), otherwise to 0.
-    if (FaceOffGame.Instance.State == 2)
+    // Steps the state back one stage: the second team's setup returns to the first team's (first
+    // team editing again), otherwise to the initial state.
+    if (FaceOffGame.Instance.State == FaceOffGame.GAME_STATE_SETUP_TEAM_2)
     {
-      FaceOffGame.Instance.State = 1;
+      FaceOffGame.Instance.State = FaceOffGame.GAME_STATE_SETUP_TEAM_1;
       FaceOffGame.Instance.BackScene();
     }
     else
     {
-      FaceOffGame.Instance.State = 0;
+      FaceOffGame.Instance.State = FaceOffGame.GAME_STATE_INITIAL;
       FaceOffGame.Instance.BackScene();
     }
   }

@@ -113,7 +113,7 @@ public class ShapeTurnController : TimedTurnController
 			{
 				isResultsShown = true;
 
-				StartCoroutine( PlayEndCommentary(2.0f) );
+				StartCoroutine( PlayEndCommentary(DELAY_BEFORE_COMMENTARY) );
 
 				if (drawingPad != null) drawingPad.Enabled = false;
 				

@@ -67,7 +67,7 @@ public class TimedTurnController : BaseTurnController
 			{
 				isResultsShown = true;
 	
-				StartCoroutine( PlayEndCommentary(2.0f) );
+				StartCoroutine( PlayEndCommentary(DELAY_BEFORE_COMMENTARY) );
 	
 				if (drawingPad != null) drawingPad.Enabled = false;
 				
