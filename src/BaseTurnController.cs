@@ -460,9 +460,9 @@ public class BaseTurnController : MonoBehaviour, PromptResponseInterface, Countd
             FaceOffTeam team1 = FaceOffGame.Instance.Teams[0];
             FaceOffTeam team2 = FaceOffGame.Instance.Teams[1];
             // The higher score is passed first to analytics; on a tie both arguments are the same.
-            float highScoreTeam = team1.Score > team2.Score ? team1.Score : team2.Score;
-            float lowScoreTeam = team1.Score > team2.Score ? team2.Score : team1.Score;
-            AnalyticsUtil.TrackFinishGame(highScoreTeam, lowScoreTeam);
+            float winningScore = team1.Score > team2.Score ? team1.Score : team2.Score;
+            float losingScore = team1.Score > team2.Score ? team2.Score : team1.Score;
+            AnalyticsUtil.TrackFinishGame(winningScore, losingScore);
 
             ShowRoundSummary();
         }

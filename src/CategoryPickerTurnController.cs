@@ -128,17 +128,17 @@ public class CategoryPickerTurnController : BaseTurnController
             {
                 Vector3 position = new Vector3(0, 0, 0);
                 Quaternion rotation = Quaternion.identity;
-                GameObject itemPrefab = (GameObject)Instantiate(item, position, rotation);
-                RectTransform itemRect = itemPrefab.GetComponent<RectTransform>();
+                GameObject itemObject = (GameObject)Instantiate(item, position, rotation);
+                RectTransform itemRect = itemObject.GetComponent<RectTransform>();
                 itemRect.SetParent(itemParent.transform);
                 itemRect.localScale = Vector3.one;
                 itemRect.localPosition = new Vector3(xPosition, yPosition, 0);
 
-                CategoryItemController categoryItemController = itemPrefab.GetComponent<CategoryItemController>();
+                CategoryItemController categoryItemController = itemObject.GetComponent<CategoryItemController>();
                 categoryItemController.ItemIndex = index;
                 categoryItemController.taskController = this;
 
-                Text[] itemTexts = itemPrefab.GetComponentsInChildren<Text>(true);
+                Text[] itemTexts = itemObject.GetComponentsInChildren<Text>(true);
 
                 if (itemTexts.Length == 0)
                 {

@@ -34,9 +34,9 @@ public class DrawingPadController : MonoBehaviour
 					Vector2 position = touch.position;
 					Debug.Log (string.Format ("touch at ({0}, {1})", position.x, position.y));
 					lineRenderer.SetVertexCount (vertexCount + 1);
-					Vector3 touchPoint = Get3dPoint (position);
-					Debug.Log (string.Format ("world point: ({0}, {1}, {2})", touchPoint.x, touchPoint.y, touchPoint.z));
-					lineRenderer.SetPosition (vertexCount, touchPoint);
+					Vector3 worldPoint = Get3dPoint (position);
+					Debug.Log (string.Format ("world point: ({0}, {1}, {2})", worldPoint.x, worldPoint.y, worldPoint.z));
+					lineRenderer.SetPosition (vertexCount, worldPoint);
 					vertexCount++;
 				}
 			}
@@ -62,9 +62,9 @@ public class DrawingPadController : MonoBehaviour
 	{
 		var xView = touchPoint.x;
 		var yView = touchPoint.y;
-		Vector3 viewPoint = new Vector3 (xView, yView, 10f);
+		Vector3 screenPoint = new Vector3 (xView, yView, 10f);
 
-		Vector3 worldPoint = Camera.main.ScreenToWorldPoint (viewPoint);
+		Vector3 worldPoint = Camera.main.ScreenToWorldPoint (screenPoint);
 		return worldPoint;
 	}
 

@@ -96,7 +96,7 @@ public class FaceOffCard
         get { return this.incompletePts; }
     }
 
-    public int SecRemainingPrePoint
+    public int SecRemainingPerPoint
     {
         get { return this.secRemainingPerPoint; }
     }
@@ -297,8 +297,8 @@ public class FaceOffCard
 
     public virtual string GetInstructions(FaceOffTurn task)
     {
-        string titleKey = "card_" + type + "_instructions";
-        string result = StringUtil.Instance.GetString(titleKey);
+        string instructionsKey = "card_" + type + "_instructions";
+        string result = StringUtil.Instance.GetString(instructionsKey);
 
         // Only the base version upper-cases the text; the know-it and order-it overrides return it
         // unchanged.

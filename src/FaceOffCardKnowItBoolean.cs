@@ -58,8 +58,8 @@ public class FaceOffCardKnowItBoolean : FaceOffCard
     /// </summary>
     public override string GetInstructions(FaceOffTurn task)
     {
-        string titleKey = "card_" + this.type + "_instructions";
-        string result = StringUtil.Instance.GetString(titleKey);
+        string instructionsKey = "card_" + this.type + "_instructions";
+        string result = StringUtil.Instance.GetString(instructionsKey);
 
         return result;
     }

@@ -77,8 +77,8 @@ public class FaceOffCardOrderIt : FaceOffCard
 
     public override string GetInstructions(FaceOffTurn task)
     {
-        string titleKey = "card_" + this.type + "_instructions";
-        string result = StringUtil.Instance.GetString(titleKey);
+        string instructionsKey = "card_" + this.type + "_instructions";
+        string result = StringUtil.Instance.GetString(instructionsKey);
 
         return result;
     }

@@ -90,13 +90,13 @@ public class FaceOffSettings {
     }
 
     public static List<string> GetDefaultAllowedCardTypes (string gameType) {
-        List<string> cardsTypes;
+        List<string> cardTypes;
         if (DisplayUtil.IsTablet ()) {
-            cardsTypes = FaceOffCard.GetDefaultTabletTypes (gameType);
+            cardTypes = FaceOffCard.GetDefaultTabletTypes (gameType);
         } else {
-            cardsTypes = FaceOffCard.GetDefaultPhoneTypes (gameType);
+            cardTypes = FaceOffCard.GetDefaultPhoneTypes (gameType);
         }
-        return cardsTypes;
+        return cardTypes;
     }
 
     public void SaveToDisk () {
@@ -121,19 +121,19 @@ public class FaceOffSettings {
         }
     }
 
-    public bool HasPlayedType (string gameType) {
-        if (hasPlayedType.ContainsKey (gameType)) {
-            return hasPlayedType[gameType];
+    public bool HasPlayedType (string cardType) {
+        if (hasPlayedType.ContainsKey (cardType)) {
+            return hasPlayedType[cardType];
         } else {
-            bool hasPlayed = PlayerPrefs.GetInt (PLAYER_PREF_PLAYED_PREFIX + gameType, 0) == 1;
-            hasPlayedType[gameType] = hasPlayed;
+            bool hasPlayed = PlayerPrefs.GetInt (PLAYER_PREF_PLAYED_PREFIX + cardType, 0) == 1;
+            hasPlayedType[cardType] = hasPlayed;
             return hasPlayed;
         }
     }
 
-    public void SetHasPlayedType (string gameType, bool hasPlayed) {
-        hasPlayedType[gameType] = hasPlayed;
+    public void SetHasPlayedType (string cardType, bool hasPlayed) {
+        hasPlayedType[cardType] = hasPlayed;
         int playedInt = hasPlayed ? 1 : 0;
-        PlayerPrefs.SetInt (PLAYER_PREF_PLAYED_PREFIX + gameType, playedInt);
+        PlayerPrefs.SetInt (PLAYER_PREF_PLAYED_PREFIX + cardType, playedInt);
     }
 }

@@ -85,7 +85,7 @@ public class FaceOffTurn
 		}
 	}
 
-	public int SecRemainingPrePoint {
+	public int SecRemainingPerPoint {
 		get {
 			return secRemainingPerPoint;
 		}
@@ -162,7 +162,7 @@ public class FaceOffTurn
 		successPts = card.SuccessPts;
 		failPts = card.FailPts;
 		incompletePts = card.IncompletePoints;
-		secRemainingPerPoint = card.SecRemainingPrePoint;
+		secRemainingPerPoint = card.SecRemainingPerPoint;
 		scoreMultiplier = 1;
 
 		// Only list-it turns get pick flags. A second call appends another full set of flags.
@@ -258,10 +258,10 @@ public class FaceOffTurn
 			if (attempt.cardStatus == CARD_STATUS_INCOMPLETE) {
 				continue;
 			}
-			FaceOffCard card_attempt = attempt.card;
+			FaceOffCard attemptedCard = attempt.card;
 			// Each card is credited with the fixed success or fail points, not with the turn's
 			// running score.
-			FaceOffStatistics.CardStats cardStats = new FaceOffStatistics.CardStats (card_attempt.CardId, card_attempt.Type, 1, (attempt.cardStatus == CARD_STATUS_SUCCESSFUL ? 1 : 0), 0, attempt.cardStatus == CARD_STATUS_SUCCESSFUL ? SuccessPts : FailPts);
+			FaceOffStatistics.CardStats cardStats = new FaceOffStatistics.CardStats (attemptedCard.CardId, attemptedCard.Type, 1, (attempt.cardStatus == CARD_STATUS_SUCCESSFUL ? 1 : 0), 0, attempt.cardStatus == CARD_STATUS_SUCCESSFUL ? SuccessPts : FailPts);
 			FaceOffGame.Instance.statistics.MergeCardStats (cardStats);
 		}
 	}

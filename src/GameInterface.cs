@@ -110,13 +110,13 @@ public class GameInterface : MonoBehaviour, PromptResponseInterface, CountdownTi
     private void RemoveContinueButton() {
         continueGameButton.SetActive(false);
         
-        var buttonTransform = continueGameButton.GetComponent<RectTransform>();
-        float xPos1 = buttonTransform.position.x;
+        var continueTransform = continueGameButton.GetComponent<RectTransform>();
+        float continueX = continueTransform.position.x;
         
-        var buttonTransform2 = newGameButton.GetComponent<RectTransform>();
-        float xPos2 = buttonTransform2.position.x;
+        var newGameTransform = newGameButton.GetComponent<RectTransform>();
+        float newGameX = newGameTransform.position.x;
         
-        buttonTransform2.position = new Vector3((xPos1 + xPos2) / 2, buttonTransform2.position.y, buttonTransform2.position.z);
+        newGameTransform.position = new Vector3((continueX + newGameX) / 2, newGameTransform.position.y, newGameTransform.position.z);
     }
 	
 	void OnDestroy()
@@ -162,7 +162,7 @@ public class GameInterface : MonoBehaviour, PromptResponseInterface, CountdownTi
 		
 	}
 
-	public void OnTimerTick(int millisUntilFinished, string tag)
+	public void OnTimerTick(int secsUntilFinished, string tag)
 	{
 		if("idle_timer" == tag)
 		{

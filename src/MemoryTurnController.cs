@@ -62,8 +62,8 @@ public class MemoryTurnController : BaseTurnController
 		// Grid origin in the parent's local space. Columns step 164 right from -410 and rows step
 		// 143 up from -285, so the last tile sits at (410, 144).
 		float x = -410;
-		float endRow = -285;
-		float y = endRow;
+		float firstRowY = -285;
+		float y = firstRowY;
 		int slotIndex = 0;
 		
 		// Tiles fill column by column, so slotIndex = column*4 + row.
@@ -90,7 +90,7 @@ public class MemoryTurnController : BaseTurnController
 			}
 			
 			x += 164; // width of the tile, plus some padding
-			y = endRow;
+			y = firstRowY;
 		}
 	}
 	

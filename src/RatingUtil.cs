@@ -7,7 +7,7 @@ public static class RatingUtil
     public const string HAS_RATED = "has_rated";
 
     private static AndroidJavaObject javaContext;
-    private static AndroidJavaClass obj;
+    private static AndroidJavaClass androidUtil;
 
     public static bool ShouldShowPrompt()
     {
@@ -46,19 +46,19 @@ public static class RatingUtil
         Debug.Log("Android");
         if (Application.platform == RuntimePlatform.Android)
         {
-            if (obj == null)
+            if (androidUtil == null)
             {
                 using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
                 {
                     javaContext = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
                 }
-                obj = new AndroidJavaClass("com.cyredor.unityinterface.AndroidUtil");
+                androidUtil = new AndroidJavaClass("com.cyredor.unityinterface.AndroidUtil");
             }
 
-            if (obj != null)
+            if (androidUtil != null)
             {
                 Debug.Log("RateApp: making call to java object");
-                obj.CallStatic("openInGooglePlay", new object[] { javaContext, FaceOffEnvironment.AppStoreLink });
+                androidUtil.CallStatic("openInGooglePlay", new object[] { javaContext, FaceOffEnvironment.AppStoreLink });
             }
         }
 

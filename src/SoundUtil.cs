@@ -12,7 +12,7 @@ public class SoundUtil : MonoBehaviour {
     {
         get
         {
-            // If _instance hasn't been set yet, we grab it from the scene!
+            // If instance hasn't been set yet, we grab it from the scene!
             // This will only happen the first time this reference is used.
             if (instance == null)
             {

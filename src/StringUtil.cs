@@ -20,9 +20,9 @@ public class StringUtil : MonoBehaviour {
 				
 				if(instance == null)
 				{
-					GameObject pm = new GameObject();
-					pm.hideFlags = HideFlags.HideAndDontSave;
-					instance = pm.AddComponent<StringUtil>();
+					GameObject stringObject = new GameObject();
+					stringObject.hideFlags = HideFlags.HideAndDontSave;
+					instance = stringObject.AddComponent<StringUtil>();
 				}
 			}
 			
@@ -72,10 +72,10 @@ public class StringUtil : MonoBehaviour {
 		
 		JSONNode jsonNode = JSON.Parse(stringData.text);
 		
-		JSONArray jsonTeams = jsonNode["strings"].AsArray;
-		for(int i = 0;i < jsonTeams.Count; i++) 
+		JSONArray jsonStrings = jsonNode["strings"].AsArray;
+		for(int i = 0;i < jsonStrings.Count; i++) 
 		{
-			JSONNode node = jsonTeams[i];
+			JSONNode node = jsonStrings[i];
 			string key = (string)node["key"];
 			string val = (string)node["value"];
 			AddString(key, val);

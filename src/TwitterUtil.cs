@@ -17,7 +17,7 @@ public class TwitterUtil : MonoBehaviour {
 	}
 
 	private static AndroidJavaObject javaContext;
-	private static AndroidJavaClass obj;
+	private static AndroidJavaClass androidUtil;
 
 	/// <summary>
 	/// Does nothing on platforms other than Android.
@@ -31,19 +31,19 @@ public class TwitterUtil : MonoBehaviour {
 		{
 			// The activity and the Java class are fetched once and held in statics shared by both
 			// share methods.
-			if(obj == null) {
-				using(AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer")){
+			if(androidUtil == null) {
+				using(AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer")){
 
-					javaContext = jc.GetStatic<AndroidJavaObject>("currentActivity");
+					javaContext = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 				}
 
-				obj = new AndroidJavaClass("com.cyredor.unityinterface.AndroidUtil");
+				androidUtil = new AndroidJavaClass("com.cyredor.unityinterface.AndroidUtil");
 			}
 
-			if(obj != null)
+			if(androidUtil != null)
 			{
 				Debug.Log("ShareText: making call to java object");
-				obj.CallStatic("shareText", javaContext, message, "Share text to..");
+				androidUtil.CallStatic("shareText", javaContext, message, "Share text to..");
 			}
 		}
 	}
@@ -55,19 +55,19 @@ public class TwitterUtil : MonoBehaviour {
 		
 		if( Application.platform == RuntimePlatform.Android )
 		{
-			if(obj == null) {
-				using(AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer")){
+			if(androidUtil == null) {
+				using(AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer")){
 					
-					javaContext = jc.GetStatic<AndroidJavaObject>("currentActivity");
+					javaContext = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 				}
 				
-				obj = new AndroidJavaClass("com.cyredor.unityinterface.AndroidUtil");
+				androidUtil = new AndroidJavaClass("com.cyredor.unityinterface.AndroidUtil");
 			}
 			
-			if(obj != null)
+			if(androidUtil != null)
 			{
 				Debug.Log("ShareImage: making call to java object");
-				obj.CallStatic("shareImage", javaContext, path, message, "Share image to..");
+				androidUtil.CallStatic("shareImage", javaContext, path, message, "Share image to..");
 			}
 		}
 	}

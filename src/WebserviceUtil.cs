@@ -162,30 +162,30 @@ public class WebserviceUtil
 	/// Adds appKey to the caller's dictionary. Values are escaped but keys are not, giving
 	/// "?cardId=7&amp;appKey=…" in enumeration order.
 	/// </summary>
-	public static string GetParameters(Dictionary<string, string> postData)
+	public static string GetParameters(Dictionary<string, string> parameters)
 	{
-		if(!postData.ContainsKey("appKey"))
-			postData.Add("appKey", FaceOffEnvironment.WebserviceAppKey);
+		if(!parameters.ContainsKey("appKey"))
+			parameters.Add("appKey", FaceOffEnvironment.WebserviceAppKey);
 
-		if(postData.Count == 0)
+		if(parameters.Count == 0)
 			return string.Empty;
 
-		string postString = "?";
+		string queryString = "?";
 		bool firstParameter = true;
 		
-		foreach(KeyValuePair<string, string> entry in postData) 
+		foreach(KeyValuePair<string, string> entry in parameters) 
 		{
 			if(!firstParameter)
 			{
-				postString += "&";
+				queryString += "&";
 			}
 			
 			firstParameter = false;
 
-			postString += entry.Key + "=" + WWW.EscapeURL(entry.Value);
+			queryString += entry.Key + "=" + WWW.EscapeURL(entry.Value);
 		}
 		
-		return postString;
+		return queryString;
 	}
 	
 	/// <summary>

@@ -621,7 +621,7 @@ public class JobTests
         Match summary = Regex.Match(Shown("Results/Summary"), "^THEY GOT THE WORD IN (\\d+) SECONDS!$");
         Assert.True(summary.Success);
         int remaining = 60 - int.Parse(summary.Groups[1].Value);
-        Assert.Equal((remaining / FaceOffGame.Instance.CurrentTurn.SecRemainingPrePoint + 1).ToString(), Shown("Results/Score"));
+        Assert.Equal((remaining / FaceOffGame.Instance.CurrentTurn.SecRemainingPerPoint + 1).ToString(), Shown("Results/Score"));
         Game.NoErrors();
     }
 
