@@ -225,8 +225,7 @@ public class AnalyticsUtil : MonoBehaviour {
 	{
 		try
 		{
-			DateTime utcTime = DateTime.UtcNow;
-			int utcHour = utcTime.Hour;
+			int utcHour = DateTime.UtcNow.Hour;
 			
 			// Wraps around midnight. For example, UTC 10 gives 2, and UTC 3 gives 3 + 16 = 19.
 			return (utcHour >= 8) ? (utcHour - 8) : (utcHour + 16);

@@ -390,10 +390,8 @@ public class BaseTurnController : MonoBehaviour, PromptResponseInterface, Countd
         countdownTimer.StopTimer();
         SetVisiblePanel(PANEL_INSTRUCTIONS);
         DisableTask();
-        string instructionTextHeader = isStarted ? "Paused" : "Instructions";
-        instructionHeaderText.text = instructionTextHeader;
-        string instructionButtonText1 = isStarted ? "Resume" : "Done";
-        instructionButtonText.text = instructionButtonText1;
+        instructionHeaderText.text = isStarted ? "Paused" : "Instructions";
+        instructionButtonText.text = isStarted ? "Resume" : "Done";
     }
 
     public virtual void PauseTurn()

@@ -8,7 +8,6 @@ public class CrashlyticsUtil
     /// </summary>
     public static void SetScene()
     {
-        string sceneName = SceneManager.GetActiveScene().name;
-        Crashlytics.SetKeyValue("scene", sceneName);
+        Crashlytics.SetKeyValue("scene", SceneManager.GetActiveScene().name);
     }
 }

@@ -80,8 +80,7 @@ public class CreateGameInterface : MonoBehaviour, PromptResponseInterface, Count
 	/// </summary>
 	public void SetSelectedNumberOfRounds()
 	{
-		int newNumberOfRounds = FaceOffGame.Instance.NumberOfRounds;
-		switch (newNumberOfRounds) 
+		switch (FaceOffGame.Instance.NumberOfRounds) 
 		{
 		case 3:
 			rounds3.isOn = true;

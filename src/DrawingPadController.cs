@@ -60,12 +60,9 @@ public class DrawingPadController : MonoBehaviour
 	/// </summary>
 	private Vector3 Get3dPoint (Vector2 touchPoint)
 	{
-		var xView = touchPoint.x;
-		var yView = touchPoint.y;
-		Vector3 screenPoint = new Vector3 (xView, yView, 10f);
+		Vector3 screenPoint = new Vector3 (touchPoint.x, touchPoint.y, 10f);
 
-		Vector3 worldPoint = Camera.main.ScreenToWorldPoint (screenPoint);
-		return worldPoint;
+		return Camera.main.ScreenToWorldPoint (screenPoint);
 	}
 
 	public void ClearAllLines ()

@@ -209,9 +209,7 @@ public class FaceOffCard
 
     public static bool IsCardTypeUsed(string gameType, string cardType)
     {
-        bool result = GetTypes(gameType).Contains(cardType);
-
-        return result;
+        return GetTypes(gameType).Contains(cardType);
     }
 
 
@@ -271,10 +269,10 @@ public class FaceOffCard
             // JSON leave the property empty or null, depending on how SimpleJSON converts them.
             JSONNode node = JSON.Parse(dbCard.json_data);
 
-            result.hint = (string)node["hint"];
-            result.answer = (string)node["answer"];
-            result.phrase = (string)node["phrase"];
-            result.question = (string)node["question"];
+            result.hint = node["hint"];
+            result.answer = node["answer"];
+            result.phrase = node["phrase"];
+            result.question = node["question"];
         }
 
         // Overwrites the dbCard.type set in each branch, so know-it cards report their resolved
@@ -334,9 +332,7 @@ public class FaceOffCard
             {
                 // A corrupt file or a type the binder rejects throws here; that exception reaches
                 // LoadCards' caller instead of falling back to the database.
-                Dictionary<string, FaceOffDeck> result = (Dictionary<string, FaceOffDeck>)binaryFormatter.Deserialize(fileStream);
-
-                return result;
+                return (Dictionary<string, FaceOffDeck>)binaryFormatter.Deserialize(fileStream);
             }
         }
 

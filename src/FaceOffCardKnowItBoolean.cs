@@ -42,12 +42,12 @@ public class FaceOffCardKnowItBoolean : FaceOffCard
 
         JSONNode node = JSON.Parse(dbCard.json_data);
 
-        result.hint = (string)node["hint"];
-        result.answer = (string)node["answer"];
+        result.hint = node["hint"];
+        result.answer = node["answer"];
         // SimpleJSON's AsBool decides how strings such as "true" are read; a value it cannot parse
         // yields false.
         result.answerBoolean = node["answer"].AsBool; ;
-        result.question = (string)node["question"];
+        result.question = node["question"];
 
         return result;
     }
@@ -59,9 +59,7 @@ public class FaceOffCardKnowItBoolean : FaceOffCard
     public override string GetInstructions(FaceOffTurn task)
     {
         string instructionsKey = "card_" + this.type + "_instructions";
-        string result = StringUtil.Instance.GetString(instructionsKey);
-
-        return result;
+        return StringUtil.Instance.GetString(instructionsKey);
     }
 
     #endregion

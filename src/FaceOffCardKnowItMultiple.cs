@@ -63,7 +63,7 @@ public class FaceOffCardKnowItMultiple : FaceOffCard
 
         JSONNode node = JSON.Parse(dbCard.json_data);
 
-        result.question = (string)node["question"];
+        result.question = node["question"];
 
         // The JSON answer is expected to use the same 1-based numbering as answerOptions.
         result.correctIndex = node["answer"].AsInt;
@@ -72,7 +72,7 @@ public class FaceOffCardKnowItMultiple : FaceOffCard
 
         for (int i = 0; i < jsonArray.Count; i++)
         {
-            result.answerOptions.Add(i + 1, (string)jsonArray[i]);
+            result.answerOptions.Add(i + 1, jsonArray[i]);
         }
 
         return result;
@@ -81,9 +81,7 @@ public class FaceOffCardKnowItMultiple : FaceOffCard
     public override string GetInstructions(FaceOffTurn task)
     {
         string instructionsKey = "card_" + this.type + "_instructions";
-        string result = StringUtil.Instance.GetString(instructionsKey);
-
-        return result;
+        return StringUtil.Instance.GetString(instructionsKey);
     }
 
     #endregion

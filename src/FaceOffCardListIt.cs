@@ -44,13 +44,13 @@ public class FaceOffCardListIt : FaceOffCard
 
         JSONNode node = JSON.Parse(dbCard.json_data);
         // The JSON "question" field holds the category name for this kind of card.
-        result.pickCategory = (string)node["question"];
+        result.pickCategory = node["question"];
 
         JSONArray jsonArray = node["answerOptions"].AsArray;
 
         for (int i = 0; i < jsonArray.Count; i++)
         {
-            result.picks.Add((string)jsonArray[i]);
+            result.picks.Add(jsonArray[i]);
         }
 
         return result;

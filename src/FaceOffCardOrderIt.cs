@@ -62,14 +62,14 @@ public class FaceOffCardOrderIt : FaceOffCard
 
         JSONNode node = JSON.Parse(dbCard.json_data);
 
-        result.question = (string)node["question"];
+        result.question = node["question"];
 
         JSONArray jsonArray = node["answerOptions"].AsArray;
 
         for (int i = 0; i < jsonArray.Count; i++)
         {
             // Keys are 1-based positions in the JSON array, matching the numbers in correctOrder.
-            result.answerOptions.Add(i + 1, (string)jsonArray[i]);
+            result.answerOptions.Add(i + 1, jsonArray[i]);
         }
 
         return result;
@@ -78,9 +78,7 @@ public class FaceOffCardOrderIt : FaceOffCard
     public override string GetInstructions(FaceOffTurn task)
     {
         string instructionsKey = "card_" + this.type + "_instructions";
-        string result = StringUtil.Instance.GetString(instructionsKey);
-
-        return result;
+        return StringUtil.Instance.GetString(instructionsKey);
     }
 
     #endregion

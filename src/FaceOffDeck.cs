@@ -107,9 +107,7 @@ public class FaceOffDeck
             return null;
         }
 
-        FaceOffCard result = FaceOffCard.GetCardFromDb(dbCard, this.type);
-
-        return result;
+        return FaceOffCard.GetCardFromDb(dbCard, this.type);
     }
 
     public void Shuffle()

@@ -31,7 +31,7 @@ public class FaceOffEnvironment
         {
             JSONNode jsonNode = jsonArray[i];
 
-            string name = (string)jsonNode["name"];
+            string name = jsonNode["name"];
 
             if (name == CURRENT_ENVIRONMENT)
             {

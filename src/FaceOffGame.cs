@@ -182,7 +182,7 @@ public class FaceOffGame : MonoBehaviour {
         CheckVersionUpdate ();
         Debug.Log("newGame: hopefully make singleton");
         GameObject cardDbPrefab = Resources.Load ("Prefabs/Cards_db_manager") as GameObject;
-        GameObject newCardManager = (GameObject)Instantiate (cardDbPrefab);
+        GameObject newCardManager = Instantiate (cardDbPrefab);
         newCardManager.transform.SetParent (gameObject.transform);
         cardsDbManager = newCardManager.GetComponent<SimpleSQL.SimpleSQLManager>();
         decks = FaceOffCard.LoadCards (GAME_TYPE_ROUNDS, false);
@@ -478,8 +478,7 @@ public class FaceOffGame : MonoBehaviour {
 
     public string GetCardType () {
         List<string> cardTypes = settings.AllowedCardTypes;
-        string cardType = cardTypes[UnityEngine.Random.Range (0, cardTypes.Count)];
-        return cardType;
+        return cardTypes[UnityEngine.Random.Range (0, cardTypes.Count)];
     }
 
     public void DrawTaskCard (string category) {

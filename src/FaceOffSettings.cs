@@ -78,11 +78,10 @@ public class FaceOffSettings {
     }
 
     public static FaceOffSettings CreateDefaultSettings (string gameType) {
-        FaceOffSettings settings = new FaceOffSettings (DEFAULT_SOUND_VOLUME,
+        return new FaceOffSettings (DEFAULT_SOUND_VOLUME,
                                        DEFAULT_COMMENTARY_VOLUME,
                                        DEFAULT_COMMENTARY_PERCENT,
                                        GetDefaultAllowedCardTypes (gameType));
-        return settings;
     }
 
     public void ResetAllowedCardTypes (string gameType) {
@@ -133,7 +132,6 @@ public class FaceOffSettings {
 
     public void SetHasPlayedType (string cardType, bool hasPlayed) {
         hasPlayedType[cardType] = hasPlayed;
-        int playedInt = hasPlayed ? 1 : 0;
-        PlayerPrefs.SetInt (PLAYER_PREF_PLAYED_PREFIX + cardType, playedInt);
+        PlayerPrefs.SetInt (PLAYER_PREF_PLAYED_PREFIX + cardType, hasPlayed ? 1 : 0);
     }
 }

@@ -182,8 +182,7 @@ public class FaceOffTurn
 	/// </summary>
 	public void DrawCard ()
 	{
-		string type = initialCard.Type;
-		currentCard = FaceOffGame.Instance.DrawCard (type);
+		currentCard = FaceOffGame.Instance.DrawCard (initialCard.Type);
 	}
 
 	public void ShowWord()

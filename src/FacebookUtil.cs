@@ -99,9 +99,8 @@ public class FacebookUtil : MonoBehaviour {
 
     private void FeedAction() {
         Debug.Log (string.Format("FeedAction: pendingMessage: {0} pendingUrl: {1}", pendingMessage, pendingUrl));
-        var desc = pendingMessage;
         var linkText = StringUtil.Instance.GetString("facebook_link_text");
-        FB.Feed(string.Empty, pendingUrl, linkText, desc);
+        FB.Feed(string.Empty, pendingUrl, linkText, pendingMessage);
         ClearPendingAction();
     }
 

@@ -47,11 +47,7 @@ public class GradientHelper : MonoBehaviour {
     /// </summary>
     public static Sprite GetGradient(int gradientIndex)
     {
-        string gradient = availableGradients[gradientIndex];
-
-        Sprite result = Resources.Load<Sprite>(gradient);
-
-        return result;       
+        return Resources.Load<Sprite>(availableGradients[gradientIndex]);
     }
 
 }

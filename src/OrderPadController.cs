@@ -87,8 +87,7 @@ public class OrderPadController : MonoBehaviour
 		for(int x = 0; x < items.Count; x++)
 		{
 			OrderItem item = items[x];
-			int itemInitialIndex = item.InitialIndex;
-			int targetLocationIndex = correctOrder.IndexOf(itemInitialIndex);
+			int targetLocationIndex = correctOrder.IndexOf(item.InitialIndex);
 			item.TargetLocation = itemPositions[targetLocationIndex];
 			item.MoveToTarget(0f);
 		}

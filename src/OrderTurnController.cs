@@ -123,8 +123,7 @@ public class OrderTurnController : BaseTurnController
 	protected override void UpdateResultsPanel()
 	{
 		resultsScore.text = string.Format("{0}", turn.RawScore);
-		string resultsSummaryString = string.Format("{0} Correct Answers\n{1} Skipped", turn.SuccessfulParts, turn.FailedParts);
-		resultsSummary.text = resultsSummaryString;
+		resultsSummary.text = string.Format("{0} Correct Answers\n{1} Skipped", turn.SuccessfulParts, turn.FailedParts);
 	}
 	
 	/// <summary>

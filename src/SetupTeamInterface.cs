@@ -604,11 +604,9 @@ public class SetupTeamInterface : MonoBehaviour, PromptResponseInterface, Countd
     settingsRectTransform.offsetMax = settingsTransform.offsetMax;
     settingsRectTransform.localScale = Vector3.one;
 
-    Sprite gradient = backgroundGradient.sprite;
-
     settingsInterface = settingsInterfaceGO.GetComponent<SettingsInterface>();
     // Passing this screen lets the overlay report its close through PromptResponse.
-    settingsInterface.Setup(this, gradient);
+    settingsInterface.Setup(this, backgroundGradient.sprite);
   }
 
   public void PromptResponse(bool response)

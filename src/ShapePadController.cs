@@ -375,8 +375,7 @@ public class ShapePadController : MonoBehaviour
 			return;
 		}
 		manipulator.SetActive(true);
-		Vector3 shapePosition = selectedShape.transform.position;
-		manipulator.transform.position = shapePosition;
+		manipulator.transform.position = selectedShape.transform.position;
 		ResizeManipulator(selectedShape.transform);
 	}
 

@@ -205,7 +205,6 @@ public class ShapeTurnController : TimedTurnController
 	
 	public Sprite GetSprite(int imageIndex)
 	{
-		string path = imageResources[imageIndex];
-		return Resources.Load<Sprite>(path);
+		return Resources.Load<Sprite>(imageResources[imageIndex]);
 	}
 }

@@ -88,7 +88,7 @@ public class SoundUtil : MonoBehaviour {
             return null;
         }
 
-        string path = (string)category[UnityEngine.Random.Range(0, category.Count)];
+        string path = category[UnityEngine.Random.Range(0, category.Count)];
         path = "Audio/" + path;
 
         return UnityEngine.Resources.Load(path) as AudioClip;
@@ -106,7 +106,7 @@ public class SoundUtil : MonoBehaviour {
         for (int i = 0; i < categories.Count; i++)
         {
             JSONNode category = categories[i];
-            string catName = (string)category["name"];
+            string catName = category["name"];
             JSONArray sounds = category["items"].AsArray;
 
             soundDictionary.Add(catName, sounds);

@@ -76,8 +76,8 @@ public class StringUtil : MonoBehaviour {
 		for(int i = 0;i < jsonStrings.Count; i++) 
 		{
 			JSONNode node = jsonStrings[i];
-			string key = (string)node["key"];
-			string val = (string)node["value"];
+			string key = node["key"];
+			string val = node["value"];
 			AddString(key, val);
 		}
 	}

@@ -256,7 +256,7 @@ public class TimedTurnController : BaseTurnController
             return;
 		}
         
-        string shareUrl = (string)resultJson["results"]["shareUrl"];
+        string shareUrl = resultJson["results"]["shareUrl"];
         Debug.Log("SharePageComplete: url: " + shareUrl);
         
         FaceOffTeam team = FaceOffGame.Instance.ActionTeam;

@@ -63,8 +63,7 @@ public class TransformableObject : MonoBehaviour {
 		{
 			rectTransform = gameObject.GetComponent<RectTransform>();
 		}
-		Vector3 currentPosition = rectTransform.position;
-		rectTransform.position = currentPosition + moveVector;
+		rectTransform.position += moveVector;
 		// Moves the dragged shape to the end of its siblings so it draws on top.
 		rectTransform.SetAsLastSibling();
 	}

@@ -142,7 +142,7 @@ public class WebserviceUtil
 		{
 			JSONNode resultJson = JSON.Parse(download.text);
 
-			string status = (string)resultJson["results"]["status"];
+			string status = resultJson["results"]["status"];
 
 			if(status != "success")
 			{
