@@ -134,8 +134,8 @@ public class TransformableObject : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// With time 0.25, t reaches 1 after about 0.25 s; the last step can overshoot past endPos by
-	/// up to one frame's fraction.
+	/// With time 0.25, t reaches 1 after about 0.25 s; the last step can take t past 1, which Lerp
+	/// clamps, so the move ends at endPos.
 	/// </summary>
 	public IEnumerator AnimatedMove(Transform thisTransform, Vector3 startPos, Vector3 endPos, float time)
 	{
