@@ -229,7 +229,7 @@ public class ServiceTests : IClassFixture<ServiceTests.WebService>, IDisposable
 
         // Service down: the hourglass shows, then hides again and nothing is posted.
         service.Down();
-        Click("ShareFacebook");
+        Assert.StartsWith("clicked", Player.Execute("click ShareFacebook"));
         Assert.Contains("Hourglass \"Sharing...\"", Game.Screen());
         Game.Until(() => !turn.hourglass.activeSelf);
         Assert.Null(Event("facebook", "feed"));
